@@ -5,8 +5,6 @@ using System.Windows;
 
 namespace SubHubWpf
 {
-    public delegate void BackgroundLoadThreadCompletedEventHandler(object sender, EventArgs e);
-
     public class BackgroundLoadHelperThread : ThreadWrapperBase
     {
         public event BackgroundLoadThreadCompletedEventHandler Completed;

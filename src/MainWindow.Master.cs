@@ -1542,7 +1542,7 @@ namespace SubHubWpf
             List<IEnumerable<SubtitleItem>> intersectList = new List<IEnumerable<SubtitleItem>>();
             foreach (RegexQuery theRegexQuery in SelectedRegexQueries)
             {
-                if (theRegexQuery.Scope == RegexQueryScope.TextOnly)
+                if (theRegexQuery.Scope == RegexQueryScope.Text)
                 {
                     // Regex.IsMatch runs when the list below enumerates the query. An invalid
                     // pattern throws at that point, not when the query was saved.
@@ -1560,7 +1560,7 @@ namespace SubHubWpf
                 }
                 else
                 {
-                    // TextOnly || TextWithoutCodes
+                    // Text || TextWithoutCodes
                     IEnumerable<SubtitleItem> query1 = from matchingSubtitleItem in theSub.SubtitleItems
                                                        where Regex.IsMatch(matchingSubtitleItem.Text, theRegexQuery.RegexQueryString, theRegexQuery.RegexOptions)
                                                        select matchingSubtitleItem;

@@ -8,27 +8,6 @@ using System.Windows.Data;
 namespace SubHubWpf
 {
      /// <summary>
-     /// Sets whether a query runs on each line of a file or on a subtitle item's whole text.
-     /// </summary>
-     public enum RegexQueryScope
-     {
-          FileLine = 0,
-          SubtitleItem = 1
-     };
-
-     /// <summary>
-     /// Combines whether a query is built in and whether it has a replacement.
-     /// RegexQueryIconConverter maps each value to an icon.
-     /// </summary>
-     public enum RegexQueryStatus
-     {
-          UserQueryOnly = 0,
-          UserQueryReplacement = 1,
-          BuiltInQueryOnly = 2,
-          BuiltInQueryReplacement = 3
-     };
-
-     /// <summary>
      /// Each saved value has an Edit twin. Edits go into the twins and are copied back only by
      /// AcceptEditFields, so a cancelled edit leaves the saved values as they were.
      /// </summary>
@@ -124,9 +103,9 @@ namespace SubHubWpf
           }
 
           /// <summary>
-          /// Whether the RE affects the entire SubtitleItem or its component lines
+          /// Whether the RE runs on the text, on the text without formatting codes, or on both
           /// </summary>
-          private RegexQueryScope _Scope = RegexQueryScope.FileLine;
+          private RegexQueryScope _Scope = RegexQueryScope.Text;
           public RegexQueryScope Scope
           {
                get
@@ -140,7 +119,7 @@ namespace SubHubWpf
                }
           }
 
-          private RegexQueryScope _EditScope = RegexQueryScope.FileLine;
+          private RegexQueryScope _EditScope = RegexQueryScope.Text;
           public RegexQueryScope EditScope
           {
                get

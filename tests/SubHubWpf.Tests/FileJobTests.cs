@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace SubHubWpf.Tests
+{
+    public class FileJobTests
+    {
+        [Fact]
+        public void OpenReadsItemsErrorsAndFileFacts()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                string path = folder.Write("Film (1999).en.srt",
+                    "stray line\r\n\r\n1\r\n00:00:05,000 --> 00:00:06,000\r\nLater\r\n\r\n" +
+                    "2\r\n00:00:01,000 --> 00:00:02,000\r\nEarlier\r\n\r\n3\r\n00:00:10,000 --> 00:00:11,000\r\nLast\r\n",
+                    new UTF8Encoding(true));
+                Subtitle subtitle = new Subtitle(null, path);
+                subtitle.Load();
+
+                Assert.Equal(new[] { "Later", "Earlier", "Last" }, subtitle.SubtitleItems.Select(i => i.Text));
+                Assert.Equal(new[] { "stray line\r\n\r\n" }, subtitle.SrtParsingErrors);
+                Assert.Equal("en", subtitle.FilmLanguage);
+                Assert.Equal(1999, subtitle.FilmYear);
+                Assert.Equal(NewlineType.Windows, subtitle.FileNewlineType);
+                Assert.Same(Encoding.UTF8, subtitle.FileEncoding);
+                Assert.Equal(2, subtitle.OutOfOrderItemsCount);
+            }
+        }
+
+        [Fact]
+        public void OpenWithAlternateEncodingReadsTheRequestedEncoding()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
+                string path = folder.Write("a.srt", "1\n00:00:01,000 --> 00:00:02,000\nCafé déjà vu\n", latin1);
+                Subtitle subtitle = new Subtitle(null, path, latin1);
+                subtitle.Load();
+
+                Assert.Equal("Café déjà vu", subtitle.SubtitleItems[0].Text);
+                Assert.Same(latin1, subtitle.FileEncoding);
+            }
+        }
+
+        [Fact]
+        public void OpenAllInDirectoryLoadsEveryFileOnAHelperThread()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                List<Subtitle> subtitles = new List<Subtitle>();
+                foreach (string name in new[] { "a.srt", "b.srt" })
+                {
+                    subtitles.Add(new Subtitle(null, folder.Write(name, "1\n00:00:01,000 --> 00:00:02,000\n" + name + "\n", Encoding.UTF8)));
+                }
+                BackgroundLoadHelperThread helper = new BackgroundLoadHelperThread(subtitles);
+                int completed = 0;
+                ManualResetEvent done = new ManualResetEvent(false);
+                helper.Completed += (sender, e) => { Interlocked.Increment(ref completed); done.Set(); };
+
+                helper.Start();
+
+                Assert.True(done.WaitOne(10000));
+                Assert.Equal(1, completed);
+                Assert.Equal(new[] { "a.srt", "b.srt" }, subtitles.Select(s => s.SubtitleItems.Single().Text));
+            }
+        }
+
+        [Fact]
+        public void SaveWritesItemsInTimeOrderWithTheFileLineEndings()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                Subtitle subtitle = folder.Load("a.srt", "1\n00:00:01,000 --> 00:00:02,000\nOne\n\n2\n00:00:03,000 --> 00:00:04,000\nTwo\n");
+                SubtitleItem two = subtitle.SubtitleItems[1];
+                two.Text = "Two\r\nlines";
+                two.TimeCodeStart = TimeSpan.FromMilliseconds(500);
+
+                subtitle.Save();
+
+                Assert.Equal("1\n00:00:00,500 --> 00:00:04,000\nTwo\nlines\n\n2\n00:00:01,000 --> 00:00:02,000\nOne\n\n",
+                    File.ReadAllText(subtitle.FileFullName));
+                Assert.False(subtitle.IsModified);
+
+                ApplicationException error = Assert.Throws<ApplicationException>(() => subtitle.Save(Path.Combine(folder.Path, "missing", "b.srt")));
+                Assert.StartsWith("Could not save the file", error.Message);
+            }
+        }
+    }
+}
