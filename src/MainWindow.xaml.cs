@@ -20,6 +20,7 @@ namespace SubHubWpf
         private System.ComponentModel.BackgroundWorker _BackgroundWorker_Query;
         private System.DateTime _BackgroundWorker_Query_StartTime;
         private System.ComponentModel.BackgroundWorker _BackgroundWorker_Save;
+        private System.DateTime _BackgroundWorker_Save_StartTime;
         private GridViewColumnHeader _SrtFileViewer_LastHeaderClicked;
         private ListSortDirection _SrtFileViewer_LastDirection;
         private GridViewColumnHeader _SubtitleItemViewer_LastHeaderClicked;
@@ -531,6 +532,7 @@ namespace SubHubWpf
 			}
 
 			// The UI stays busy until BackgroundSave_RunWorkerCompleted frees it.
+			this._BackgroundWorker_Save_StartTime = System.DateTime.Now;
 			this._BackgroundWorker_Save.RunWorkerAsync(saveThese);
 		}
 		#endregion
@@ -563,7 +565,7 @@ namespace SubHubWpf
 				e.CanExecute = false;
 				return;
 			}
-			e.CanExecute = false;
+			e.CanExecute = true;
 		}
 		private void Cmd_SaveAs_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
@@ -631,6 +633,7 @@ namespace SubHubWpf
 				}
 			}
 
+			this._BackgroundWorker_Save_StartTime = System.DateTime.Now;
 			this._BackgroundWorker_Save.RunWorkerAsync(saveThese);
 		}
 		#endregion
@@ -2176,6 +2179,11 @@ namespace SubHubWpf
             if (e.Error != null)
             {
                 MessageBox.Show(e.Error.Message);
+            }
+            else if (Properties.Settings.Default.DebugShowSaveStats == true)
+            {
+                TimeSpan elapsed = System.DateTime.Now.Subtract(this._BackgroundWorker_Save_StartTime);
+                MessageBox.Show("Total time to save: " + elapsed.ToString());
             }
             this.SetUiAsFree();
         }
