@@ -34,6 +34,15 @@ namespace SubHubWpf
         {
         }
 
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        {
+            // The map raises no change notices, so IsValid is checked here rather than bound.
+            if (_DialogParams.IsValid)
+            {
+                DialogResult = true;
+            }
+        }
+
         public static int CultureInfoComparisonByName(CultureInfo o1, CultureInfo o2)
         {
             return o1.DisplayName.CompareTo(o2.DisplayName);

@@ -1795,7 +1795,11 @@ namespace SubHubWpf
 			LanguageMapEditorParams theParams = new LanguageMapEditorParams(map);
 			LanguageMapEditor dialog = new LanguageMapEditor(theParams);
 			dialog.Owner = this;
-			dialog.ShowDialog();
+			bool? result = dialog.ShowDialog();
+			if (result == true)
+			{
+				MasterList.LanguageMappingList.Add(map);
+			}
 
 			this.SetUiAsFree();
 		}
