@@ -981,8 +981,10 @@ namespace SubHubWpf
             }
             if (SelectedPresetFileQueries.Contains(PresetFileQueryType.FileEncoding_Utf32be))
             {
+                // FileHelper makes a new big-endian UTF-32 encoding for each file, so this check
+                // compares by Equals rather than by reference.
                 IEnumerable<Subtitle> query = from matchingSubtitle in SubtitleFileLookup.Values
-                                              where matchingSubtitle.FileEncoding == Encoding.BigEndianUnicode
+                                              where new UTF32Encoding(true, true).Equals(matchingSubtitle.FileEncoding)
                                               select matchingSubtitle;
                 List<Subtitle> tempRetList = new List<Subtitle>(query);
                 resultsMetaList.Add(tempRetList);
@@ -1354,12 +1356,12 @@ namespace SubHubWpf
         }
 
         /// <summary>
-        /// This matches items with zero lines.
+        /// This matches items with no characters.
         /// </summary>
         private List<SubtitleItem> ItemQuery_Lines_Empty(Subtitle theSub)
         {
             IEnumerable<SubtitleItem> query = from matchingSubtitleItem in theSub.SubtitleItems
-                                              where matchingSubtitleItem.LineCount == 0
+                                              where matchingSubtitleItem.CharacterCount == 0
                                               select matchingSubtitleItem;
             List<SubtitleItem> tempRetList = new List<SubtitleItem>(query);
             return tempRetList;
@@ -1469,7 +1471,15 @@ namespace SubHubWpf
 
         private List<SubtitleItem> ItemQuery_Format_ContainsPositioning(Subtitle theSub)
         {
-            return new List<SubtitleItem>();
+            // Override tags such as {\an8}, {\a6} or {\pos(320,240)}, alone or among other tags
+            // in one block.
+            IEnumerable<SubtitleItem> query = from matchingSubtitleItem in theSub.SubtitleItems
+                                              where Regex.IsMatch(
+                                                matchingSubtitleItem.Text,
+                                                "\\{[^}]*\\\\(an?[0-9]|pos\\()")
+                                              select matchingSubtitleItem;
+            List<SubtitleItem> tempRetList = new List<SubtitleItem>(query);
+            return tempRetList;
         }
 
         private List<SubtitleItem> ItemQuery_Format_ContainsColor(Subtitle theSub)
@@ -1477,7 +1487,7 @@ namespace SubHubWpf
             IEnumerable<SubtitleItem> query = from matchingSubtitleItem in theSub.SubtitleItems
                                               where Regex.IsMatch(
                                                 matchingSubtitleItem.Text,
-                                                "[<\\[]/?font color]",
+                                                "[<\\[]font[^>\\]]*color",
                                                 RegexOptions.IgnoreCase)
                                               select matchingSubtitleItem;
             List<SubtitleItem> tempRetList = new List<SubtitleItem>(query);
@@ -1525,8 +1535,8 @@ namespace SubHubWpf
             IEnumerable<SubtitleItem> query = from matchingSubtitleItem in theSub.SubtitleItems
                                               where Regex.IsMatch(
                                                 matchingSubtitleItem.Text,
-                                                "[<\\[]/?ibu[>\\]]",
-                                                RegexOptions.IgnoreCase)
+                                                "  |^ | $",
+                                                RegexOptions.Multiline)
                                               select matchingSubtitleItem;
             List<SubtitleItem> tempRetList = new List<SubtitleItem>(query);
             return tempRetList;

@@ -496,7 +496,6 @@ namespace SubHubWpf
             int positionInSortedFile = 0;
             SubtitleItem siPrev = null;
             TimeSpan thisItemTimeCodeStartMinusPreviousItemEndTime;
-            TimeSpan thisItemTimeToFollowingItemTimeCodeStart;
             Boolean itemIsTouching = false;
             Boolean itemIsOverlapping = false;
             foreach (SubtitleItem si in sc)
@@ -505,7 +504,6 @@ namespace SubHubWpf
                 // For the first item there is no previous item, so the gap is measured from zero.
                 // Example: a first start of 00:00:01.500 gives a gap of 1.5 s.
                 thisItemTimeCodeStartMinusPreviousItemEndTime = (positionInSortedFile > 1) ? si.TimeCodeStart - siPrev.TimeCodeEnd : si.TimeCodeStart;
-                thisItemTimeToFollowingItemTimeCodeStart = (positionInSortedFile < sc.Count) ? thisItemTimeCodeStartMinusPreviousItemEndTime : TimeSpan.Zero;
                 itemIsTouching = false;
                 itemIsOverlapping = false;
                 if (positionInSortedFile > 1)
@@ -546,8 +544,10 @@ namespace SubHubWpf
                 // static list statistics which are in the SubtitleItems
                 si.UpdateListStatistics(positionInSortedFile, siPrev, thisItemTimeCodeStartMinusPreviousItemEndTime, itemIsTouching, itemIsOverlapping);
                 
-                // static list statistics which straddle the SubtitleItems
-                if (positionInSortedFile > 1) siPrev.UpdateListStatistics_TillFollowing(si, thisItemTimeToFollowingItemTimeCodeStart);
+                // static list statistics which straddle the SubtitleItems; the last item has
+                // nothing following it
+                if (positionInSortedFile > 1) siPrev.UpdateListStatistics_TillFollowing(si, thisItemTimeCodeStartMinusPreviousItemEndTime);
+                if (positionInSortedFile == sc.Count) si.UpdateListStatistics_TillFollowing(null, TimeSpan.Zero);
 
                 // Count items which have some timing problem
                 if (si.IsNegativeDuration || si.IsOverlapping || si.IsTouching)
@@ -595,7 +595,8 @@ namespace SubHubWpf
 
         public int WarningCount
         {
-            get { return 0; }
+            // Warnings are the problems that do not stop a save.
+            get { return InvalidTimingItemsCount + TotalFormattingProblemCount; }
         }
 
         public bool IsSrtFileModifiedAfterLoad
