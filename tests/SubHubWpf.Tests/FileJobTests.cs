@@ -90,5 +90,59 @@ namespace SubHubWpf.Tests
                 Assert.StartsWith("Could not save the file", error.Message);
             }
         }
+
+        [Fact]
+        public void ReloadDropsUnsavedEdits()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                Subtitle subtitle = folder.Load("a.srt", "1\n00:00:01,000 --> 00:00:02,000\nOne\n");
+                subtitle.SubtitleItems[0].Text = "Edited";
+
+                subtitle.Load();
+
+                Assert.Equal("One", subtitle.SubtitleItems.Single().Text);
+                Assert.False(subtitle.IsModified);
+            }
+        }
+
+        [Fact]
+        public void ChangedEncodingAndLineEndingsAreWrittenOnSave()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                Subtitle subtitle = folder.Load("a.srt", "1\n00:00:01,000 --> 00:00:02,000\nOne\nTwo\n");
+                subtitle.FileEncoding = Encoding.Unicode;
+                subtitle.FileNewlineType = NewlineType.Mac;
+                Assert.True(subtitle.IsModifiedAndSaveable);
+
+                subtitle.Save();
+
+                byte[] bytes = File.ReadAllBytes(subtitle.FileFullName);
+                Assert.Equal(new byte[] { 0xFF, 0xFE }, bytes.Take(2));
+                Assert.Equal("1\r00:00:01,000 --> 00:00:02,000\rOne\rTwo\r\r", Encoding.Unicode.GetString(bytes, 2, bytes.Length - 2));
+                Assert.Same(Encoding.Unicode, subtitle.FileEncoding);
+                Assert.Equal(NewlineType.Mac, subtitle.FileNewlineType);
+            }
+        }
+
+        [Fact]
+        public void ExportAsHtmlPutsEachTimeOnARowAndSpansItemsAcrossRows()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                Subtitle first = folder.Load("a.srt", "1\n00:00:01,000 --> 00:00:03,000\n<i>One</i>\n");
+                Subtitle second = folder.Load("b.srt", "1\n00:00:01,000 --> 00:00:02,000\nUno\n\n2\n00:00:02,000 --> 00:00:03,000\nDos\n");
+                string path = Path.Combine(folder.Path, "export.html");
+
+                Subtitle.ExportToHtmlFile(new List<Subtitle> { first, second }, path);
+
+                string html = File.ReadAllText(path);
+                Assert.Equal(3, html.Split(new[] { "<tr>" }, StringSplitOptions.None).Length - 1);
+                Assert.Contains("<td rowspan=\"3\">&lt;i&gt;One&lt;/i&gt;</td>", html);
+                Assert.Contains("<td rowspan=\"2\">Uno</td>", html);
+                Assert.Contains("<td rowspan=\"2\">Dos</td>", html);
+            }
+        }
     }
 }
