@@ -31,7 +31,7 @@ namespace SubHubWpf
 
         public int RemainingToProcess
         {
-            get { return (SubtitleList.Count - LastCompletedPstn); }
+            get { return (SubtitleList.Count - (LastCompletedPstn + 1)); }
         }
 
         public int TotalToProcess
@@ -48,6 +48,7 @@ namespace SubHubWpf
             foreach (Subtitle sub in SubtitleList)
             {
                 sub.Load();
+                LastCompletedPstn++;
             }
         }
 

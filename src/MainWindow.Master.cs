@@ -565,15 +565,15 @@ namespace SubHubWpf
             {
                 throw new Exception("Subtitle " + subtitleToRename + " cannot be renamed because it is not in the database.");
             }
-            // The user may try to "rename" a file to the same name with different case (ie. a bug) so
-            // check this first and return if so
-            if (SubtitleFileLookup.ContainsKey(newName))
-            {
-                throw new Exception("Subtitle " + subtitleToRename + " cannot be renamed to " + newName + " because a file with the same name already exists.");
-            }
+            // The user may try to "rename" a file to its own name (ie. a bug) so check this
+            // first and return if so
             if (subtitleToRename.FileFullName == newName)
             {
                 return;
+            }
+            if (SubtitleFileLookup.ContainsKey(newName))
+            {
+                throw new Exception("Subtitle " + subtitleToRename + " cannot be renamed to " + newName + " because a file with the same name already exists.");
             }
             try
             {

@@ -408,8 +408,9 @@ namespace SubHubWpf
 				}
 				MasterList.FillUniqueLists();
 				// Runs the query again so closed subtitles vanish from the file list. This call
-				// also frees the UI when it completes.
+				// also frees the UI when it completes, so it is not freed here.
 				DoTheFileQuery();
+				return;
 			}
 			this.SetUiAsFree();
 		}
@@ -801,11 +802,12 @@ namespace SubHubWpf
 				}
 				else
 				{
-					// A target path that is already in the lookup would create two subtitles for
-					// one path, so that file is kept apart from the legal moves.
-					if (MasterList.SubtitleFileLookup.ContainsKey(newFilePath) == true)
+					// A target path that is already in the lookup, or that another selected file
+					// already moves to, would create two subtitles for one path, so that file is
+					// kept apart from the legal moves. Each target is listed once.
+					if (MasterList.SubtitleFileLookup.ContainsKey(newFilePath) == true || LegalMove.ContainsKey(newFilePath) == true)
 					{
-						SourceCollidesWithExisting.Add(newFilePath, theSrtFile2);
+						SourceCollidesWithExisting[newFilePath] = theSrtFile2;
 					}
 					else
 					{
@@ -823,7 +825,7 @@ namespace SubHubWpf
 				{
 					collisions.AppendLine(x.Value.FileFullName + ", " + x.Key);
 				}
-				MessageBox.Show("The language of the following file(s) cannot be renamed because an existing subtitle with the same path is already in the database.\n\n" + collisions.ToString());
+				MessageBox.Show("The language of the following file(s) cannot be renamed because an existing subtitle with the same path is already in the database, or another selected file takes that path.\n\n" + collisions.ToString());
 				this.SetUiAsFree();
 				return;
 			}
@@ -1709,8 +1711,14 @@ namespace SubHubWpf
 			if (Support.ConfirmDialogBox.Show(this, "Do you really want to apply the selected Regex Replacement Pattern(s)?", "Confirm Regex Replacement", "Apply Regex replacement") == true)
             {
                 SubtitleItem theItem = (SubtitleItem)this.SubtitleItemViewer.SelectedItem;
-                RegexQuery theRegexToUse = this.MasterList.SelectedRegexQueries[0];
-                theRegexToUse.RunReplacement(theItem);
+                // Queries without a valid replacement are skipped; the others run in turn.
+                foreach (RegexQuery theRegexToUse in this.MasterList.SelectedRegexQueries)
+                {
+                    if (theRegexToUse.IsRegexReplacementValid == true)
+                    {
+                        theRegexToUse.RunReplacement(theItem);
+                    }
+                }
             }
             this.SetUiAsFree();
         }

@@ -448,7 +448,7 @@ namespace SubHubWpf
           }
 
           /// <summary>
-          /// The raised names include IsEditSaveable but not Status, HasRegexReplacement or
+          /// The raised names include IsEditSaveable and Status but not HasRegexReplacement or
           /// RegexOptions.
           /// </summary>
           public void NotifyPropertyChanged_All()
@@ -474,6 +474,7 @@ namespace SubHubWpf
                NotifyPropertyChanged("BuiltIn");
 
                NotifyPropertyChanged("IsEditSaveable");
+               NotifyPropertyChanged("Status");
           }
 
           #endregion INotifyPropertyChanged interface
@@ -575,9 +576,9 @@ namespace SubHubWpf
                     return @"Graphics\script_lightning.png";
 
                if (enumval == RegexQueryStatus.UserQueryOnly)
-                    return @"Graphics\script_lightning_user.png";
+                    return @"Graphics\script_user.png";
 
-               return @"Graphics\script_user.png";
+               return @"Graphics\script_lightning_user.png";
           }
 
           public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

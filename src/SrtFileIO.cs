@@ -252,9 +252,8 @@ namespace SubHubWpf.Support
                 var startMarkerCount = 0;
                 foreach (var str2 in broken2)
                 {
-                    // Contains is case-sensitive while the split above ignores case, so a piece
-                    // whose marker differs only in case is split off but not counted here.
-                    if (str2.Contains(startMarker))
+                    // Case is ignored here as in the split above, so "<I>" counts as "<i>".
+                    if (str2.IndexOf(startMarker, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         startMarkerCount++;
                     }
@@ -262,14 +261,14 @@ namespace SubHubWpf.Support
 
                 // An end marker with no start marker before it in the same piece counts as one
                 // error.
-                if (startMarkerCount == 0 && str.Contains(endMarker))
+                if (startMarkerCount == 0 && str.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     errorCount++;
                 }
 
                 // A single start marker with no closing end marker counts as one error; "<i>a"
                 // gives 1, while "<i>a</i>" gives 0.
-                if (startMarkerCount == 1 && !str.Contains(endMarker))
+                if (startMarkerCount == 1 && str.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     errorCount++;
                 }

@@ -59,7 +59,8 @@ namespace SubHubWpf
 
         public string FileEncodingAsString
         {
-            get { return _FileEncoding.EncodingName; }
+            // A file that was never loaded has no encoding and shows an empty name.
+            get { return _FileEncoding == null ? string.Empty : _FileEncoding.EncodingName; }
         }
 
         private Encoding _OriginalFileEncoding;
@@ -448,8 +449,8 @@ namespace SubHubWpf
                 // Safe writing first writes a ".new" file, then swaps it in with File.Replace,
                 // which keeps the previous content as ".old" until the swap completes. This way
                 // the target is never left half written. File.Replace requires the target to exist
-                // already.
-                if (safeFileWriting)
+                // already, so a new file is written directly.
+                if (safeFileWriting && File.Exists(fileName))
                 {
                     File.WriteAllText(fileName + ".new", fileContents.ToString(), FileEncoding);
                     File.Replace(fileName + ".new", fileName, fileName + ".old");
@@ -883,9 +884,9 @@ namespace SubHubWpf
                             MatrixValues[i, colIndexTemp + 1] = subtitleList[j].SubtitleItems[k].Text;
                             // The span is the number of rows from the start row to the row of the
                             // entry's end time. The end time is always in uniqueTimes, so the
-                            // search stops.
+                            // search stops there; an end before the start spans one row.
                             int Duration = 0;
-                            while (subtitleList[j].SubtitleItems[k].TimeCodeEnd != uniqueTimes[i + Duration]) Duration++;
+                            while (subtitleList[j].SubtitleItems[k].TimeCodeEnd > uniqueTimes[i + Duration]) Duration++;
                             CellSpans[i, colIndexTemp] = Duration + 1;
                             CellSpans[i, colIndexTemp + 1] = Duration + 1;
                             for (int l = i + 1; l <= i + Duration; l++)

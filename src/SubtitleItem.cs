@@ -347,10 +347,12 @@ namespace SubHubWpf
         public void ResetOriginalFields()
         {
             // After this call IsModified is false until one of the three values changes again; the
-            // cached change view is not rebuilt here.
+            // change view is rebuilt against the new original, which leaves it empty.
             this._OriginalText = this._Text;
             this._OriginalTimeCodeStart = this._TimeCodeStart;
             this._OriginalTimeCodeEnd = this._TimeCodeEnd;
+            this.CalculateDiff();
+            this.NotifyPropertyChanged_All();
         }
 
         public void AlertParentOfChanges()

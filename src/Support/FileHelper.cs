@@ -136,13 +136,13 @@ namespace SubHubWpf.Support
         }
         #endregion
         /// <summary>
-        /// Returns the last non-empty segment between volume, path-list or directory separators, so
-        /// a trailing separator is skipped; "C:\\a\\b\\" gives "b".
+        /// Returns the last non-empty segment between volume or directory separators, so a trailing
+        /// separator is skipped; "C:\\a\\b\\" gives "b".
         /// </summary>
         public static string GetFileShortNameFromFileFullName(string fileFullName)
         {
             string fileShortName = string.Empty;
-            char[] separators = new char[] { Path.VolumeSeparatorChar, Path.PathSeparator, Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            char[] separators = new char[] { Path.VolumeSeparatorChar, Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
             string[] fullArray = fileFullName.Split(separators, StringSplitOptions.RemoveEmptyEntries);
             if (fullArray.Length > 0)
             {
@@ -156,15 +156,16 @@ namespace SubHubWpf.Support
         }
 
         /// <summary>
-        /// Removes the short name from the end and then trims trailing separators; with a trailing
-        /// separator on the input, the short-name length is cut from the wrong place.
+        /// Trims trailing separators, removes the short name from the end and then trims the
+        /// separators before it; "C:\\a\\b\\" gives "C:\\a".
         /// </summary>
         public static string GetParentDirFromFileFullName(string fileFullName)
         {
             string parentDir = string.Empty;
             string fileShortName = GetFileShortNameFromFileFullName(fileFullName);
-            parentDir = fileFullName.Substring(0, fileFullName.Length - fileShortName.Length);
-            char[] trimCharacters = new char[] { Path.VolumeSeparatorChar, Path.PathSeparator, Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            char[] trimCharacters = new char[] { Path.VolumeSeparatorChar, Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            parentDir = fileFullName.TrimEnd(trimCharacters);
+            parentDir = parentDir.Substring(0, parentDir.Length - fileShortName.Length);
             parentDir = parentDir.TrimEnd(trimCharacters);
             return parentDir;
         }

@@ -33,7 +33,8 @@ namespace SubHubWpf.Support
                }
 
                // Integer division rounds down, so any leftover items go to the last thread. When
-               // ListSize is smaller than ThreadCount, each thread gets one item.
+               // ListSize is smaller than ThreadCount, each thread gets one item until none are
+               // left, and the threads after that get an empty range, whose Start is past its End.
                int workRangeSize = ListSize / ThreadCount;
 
                if (workRangeSize < 1)
@@ -45,8 +46,8 @@ namespace SubHubWpf.Support
 
                for (int i = 1; i <= ThreadCount; i++)
                {
-                    int start = 0;
-                    int end = 0;
+                    int start = endPrevious + 1;
+                    int end = endPrevious;
 
                     // If we haven't assigned all the items yet, do so
                     if (endPrevious < ListSize - 1)
@@ -86,7 +87,8 @@ namespace SubHubWpf.Support
      #region ThreadingWorkRange class
 
      /// <summary>
-     /// Start and End are both inclusive indexes into the list.
+     /// Start and End are both inclusive indexes into the list; a range with nothing to do has
+     /// End one less than Start.
      /// </summary>
      public class ThreadingWorkRange
      {

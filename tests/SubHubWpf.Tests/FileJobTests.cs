@@ -86,6 +86,11 @@ namespace SubHubWpf.Tests
                     File.ReadAllText(subtitle.FileFullName));
                 Assert.False(subtitle.IsModified);
 
+                string copy = Path.Combine(folder.Path, "copy.srt");
+                subtitle.Save(copy);
+                Assert.Equal(File.ReadAllText(subtitle.FileFullName), File.ReadAllText(copy));
+                Assert.False(File.Exists(copy + ".new"));
+
                 ApplicationException error = Assert.Throws<ApplicationException>(() => subtitle.Save(Path.Combine(folder.Path, "missing", "b.srt")));
                 Assert.StartsWith("Could not save the file", error.Message);
             }
@@ -142,6 +147,10 @@ namespace SubHubWpf.Tests
                 Assert.Contains("<td rowspan=\"3\">&lt;i&gt;One&lt;/i&gt;</td>", html);
                 Assert.Contains("<td rowspan=\"2\">Uno</td>", html);
                 Assert.Contains("<td rowspan=\"2\">Dos</td>", html);
+
+                Subtitle backwards = folder.Load("c.srt", "1\n00:00:05,000 --> 00:00:04,000\nBack\n");
+                Subtitle.ExportToHtmlFile(new List<Subtitle> { backwards }, path);
+                Assert.Contains("<td rowspan=\"1\">Back</td>", File.ReadAllText(path));
             }
         }
     }

@@ -19,6 +19,11 @@ namespace SubHubWpf.Tests
 
                 Assert.Equal(new[] { "NoChange:Hello ", "Delete:old", "Add:new", "NoChange: world" },
                     item.DiffSlices.Values.Select(s => s.Type + ":" + s.Text));
+
+                item.ResetOriginalFields();
+
+                Assert.False(item.IsModified);
+                Assert.Empty(item.DiffSlices);
             }
         }
 

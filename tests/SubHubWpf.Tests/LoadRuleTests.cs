@@ -57,5 +57,19 @@ namespace SubHubWpf.Tests
                 }
             }
         }
+
+        [Fact]
+        public void WorkRangesGiveEachItemToOneThread()
+        {
+            Assert.Equal(new[] { "0-1", "2-3", "4-5", "6-8" }, Enumerable.Range(1, 4).Select(n => Range(9, 4, n)));
+            Assert.Equal(new[] { "0-0", "1-1", "2-1", "2-1" }, Enumerable.Range(1, 4).Select(n => Range(2, 4, n)));
+            Assert.Equal("0--1", Range(0, 2, 2));
+        }
+
+        private static string Range(int listSize, int threadCount, int threadNumber)
+        {
+            Support.ThreadingWorkRange range = Support.ThreadingHelper.CalculateWorkRange(listSize, threadCount, threadNumber);
+            return range.Start + "-" + range.End;
+        }
     }
 }
