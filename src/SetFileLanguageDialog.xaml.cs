@@ -6,7 +6,7 @@ using System.Windows.Documents;
 namespace SubHubWpf
 {
      /// <summary>
-     /// Interaction logic for SetFileLanguage.xaml
+     /// Interaction logic for SetFileLanguageDialog.xaml
      /// </summary>
      public partial class SetFileLanguageDialog : Window
      {
