@@ -10,7 +10,7 @@ namespace SubHubWpf
         public event BackgroundLoadThreadCompletedEventHandler Completed;
 
         public List<Subtitle> SubtitleList;
-        public int LastCompletedPstn;
+        public int LastCompletedPosition;
 
         // constructor
         public BackgroundLoadHelperThread(List<Subtitle> subtitleList)
@@ -24,14 +24,14 @@ namespace SubHubWpf
 
             SubtitleList = subtitleList;
             // -1 means no item has completed yet.
-            LastCompletedPstn = -1;
+            LastCompletedPosition = -1;
 
             SupportsProgress = true;
         }
 
         public int RemainingToProcess
         {
-            get { return (SubtitleList.Count - (LastCompletedPstn + 1)); }
+            get { return (SubtitleList.Count - (LastCompletedPosition + 1)); }
         }
 
         public int TotalToProcess
@@ -48,7 +48,7 @@ namespace SubHubWpf
             foreach (Subtitle sub in SubtitleList)
             {
                 sub.Load();
-                LastCompletedPstn++;
+                LastCompletedPosition++;
             }
         }
 

@@ -2016,15 +2016,15 @@ namespace SubHubWpf
                 // The wait polls every 100 ms until every helper has removed itself. DoWork must
                 // not return earlier, because RunWorkerCompleted adds these subtitles to the tree
                 // and expects them loaded.
-                bool stay = false;
-                while (stay == false)
+                bool allHelpersDone = false;
+                while (allHelpersDone == false)
                 {
                     System.Threading.Thread.Sleep(100);
                     lock (this._BackgroundWorker_Load_ThreadList)
                     {
                         if (this._BackgroundWorker_Load_ThreadList.Count == 0)
                         {
-                            stay = true;
+                            allHelpersDone = true;
                         }
                     }
                 }

@@ -212,7 +212,7 @@ namespace SubHubWpf
         /// <summary>
         /// Loads a new subtitles and inserts into the tree
         /// </summary>
-        /// <param name="fileToAdd"></param>
+        /// <param name="pathToFile"></param>
         /// <returns></returns>
         public Subtitle UserLoadSubtitle(string pathToFile, Encoding requestedEncoding)
         {
@@ -386,13 +386,13 @@ namespace SubHubWpf
                 throw new ArgumentException("Category cannot be blank.");
             }
 
-            foreach (RegexQueryTreeNode theCategroryNode in RegexQueryCategoryList)
+            foreach (RegexQueryTreeNode theCategoryNode in RegexQueryCategoryList)
             {
                 // Category names compare with ordinal, case-sensitive ==, so "Tags" and "tags"
                 // become two separate categories.
-                if (category == theCategroryNode.Category)
+                if (category == theCategoryNode.Category)
                 {
-                    retNode = theCategroryNode;
+                    retNode = theCategoryNode;
                     break;
                 }
             }
@@ -641,7 +641,7 @@ namespace SubHubWpf
         /// <summary>
         /// Replaces the current query with a new one.
         /// </summary>
-        /// <param name="regexQueryType"></param>
+        /// <param name="regexQuery"></param>
         public void SetQuery(RegexQuery regexQuery)
         {
             ClearQuery();
@@ -650,7 +650,7 @@ namespace SubHubWpf
         /// <summary>
         /// Replaces the current query with a new one.
         /// </summary>
-        /// <param name="regexQueryType"></param>
+        /// <param name="filmLanguageNodeQuery"></param>
         public void SetQuery(FilmLanguageNode filmLanguageNodeQuery)
         {
             ClearQuery();
@@ -659,7 +659,7 @@ namespace SubHubWpf
         /// <summary>
         /// Replaces the current query with a new one.
         /// </summary>
-        /// <param name="regexQueryType"></param>
+        /// <param name="filmYearNodeQuery"></param>
         public void SetQuery(FilmYearNode filmYearNodeQuery)
         {
             ClearQuery();
@@ -1169,7 +1169,7 @@ namespace SubHubWpf
                 List<Subtitle> tempRetList = new List<Subtitle>();
                 foreach (Subtitle theSub in SubtitleFileLookup.Values)
                 {
-                    List<SubtitleItem> itemRetList = ItemQuery_Lines_4plus(theSub);
+                    List<SubtitleItem> itemRetList = ItemQuery_Lines_4Plus(theSub);
                     if (itemRetList.Count > 0)
                     {
                         tempRetList.Add(theSub);
@@ -1382,7 +1382,7 @@ namespace SubHubWpf
         /// <summary>
         /// This matches items with four or more lines.
         /// </summary>
-        private List<SubtitleItem> ItemQuery_Lines_4plus(Subtitle theSub)
+        private List<SubtitleItem> ItemQuery_Lines_4Plus(Subtitle theSub)
         {
             IEnumerable<SubtitleItem> query = from matchingSubtitleItem in theSub.SubtitleItems
                                               where matchingSubtitleItem.LineCount >= 4
@@ -1702,7 +1702,7 @@ namespace SubHubWpf
                 }
                 if (SelectedPresetItemQueries.Contains(PresetItemQueryType.Lines_4Plus))
                 {
-                    resultsMetaItemList.Add(ItemQuery_Lines_4plus(theSubtitle));
+                    resultsMetaItemList.Add(ItemQuery_Lines_4Plus(theSubtitle));
                 }
                 if (SelectedPresetItemQueries.Contains(PresetItemQueryType.Timing_Touching))
                 {

@@ -245,15 +245,15 @@ namespace SubHubWpf.Support
             // The text is split after every end marker, so each piece holds at most one end
             // marker, at its tail, and the checks below judge the start markers that lead up to
             // it.
-            var broken = SplitStringWithSeparator(textToCheck, endMarker);
-            foreach (var str in broken)
+            var pieces = SplitStringWithSeparator(textToCheck, endMarker);
+            foreach (var piece in pieces)
             {
-                var broken2 = SplitStringWithSeparator(str, startMarker);
+                var startPieces = SplitStringWithSeparator(piece, startMarker);
                 var startMarkerCount = 0;
-                foreach (var str2 in broken2)
+                foreach (var startPiece in startPieces)
                 {
                     // Case is ignored here as in the split above, so "<I>" counts as "<i>".
-                    if (str2.IndexOf(startMarker, StringComparison.OrdinalIgnoreCase) >= 0)
+                    if (startPiece.IndexOf(startMarker, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         startMarkerCount++;
                     }
@@ -261,14 +261,14 @@ namespace SubHubWpf.Support
 
                 // An end marker with no start marker before it in the same piece counts as one
                 // error.
-                if (startMarkerCount == 0 && str.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (startMarkerCount == 0 && piece.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     errorCount++;
                 }
 
                 // A single start marker with no closing end marker counts as one error; "<i>a"
                 // gives 1, while "<i>a</i>" gives 0.
-                if (startMarkerCount == 1 && str.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) < 0)
+                if (startMarkerCount == 1 && piece.IndexOf(endMarker, StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     errorCount++;
                 }

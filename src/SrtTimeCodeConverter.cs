@@ -36,7 +36,7 @@ namespace SubHubWpf
             {
                 // Set when any of the four groups did not take part in the match, so a partial
                 // match is never returned as a time.
-                bool foo = false;
+                bool groupMissing = false;
 
                 Group H = match.Groups["Hours"];
                 if (H.Success == true)
@@ -47,7 +47,7 @@ namespace SubHubWpf
                 }
                 else
                 {
-                    foo = true;
+                    groupMissing = true;
                 }
 
                 Group M = match.Groups["Minutes"];
@@ -57,7 +57,7 @@ namespace SubHubWpf
                 }
                 else
                 {
-                    foo = true;
+                    groupMissing = true;
                 }
 
                 Group S = match.Groups["Seconds"];
@@ -67,7 +67,7 @@ namespace SubHubWpf
                 }
                 else
                 {
-                    foo = true;
+                    groupMissing = true;
                 }
 
                 Group m = match.Groups["Milliseconds"];
@@ -77,10 +77,10 @@ namespace SubHubWpf
                 }
                 else
                 {
-                    foo = true;
+                    groupMissing = true;
                 }
 
-                if (foo == false)
+                if (groupMissing == false)
                 {
                     return tc;
                 }

@@ -1031,13 +1031,13 @@ namespace SubHubWpf
         public int CalculateMaxOverlappingCount()
         {
             int maxOverlappingCount = 0;
-            int TempInt;
+            int overlapCount;
             foreach (SubtitleItem si in SubtitleItems)
             {
-                TempInt = 0;
+                overlapCount = 0;
 
-                TempInt = FindMaxOverlaps(si);
-                if (TempInt > maxOverlappingCount) maxOverlappingCount = TempInt;
+                overlapCount = FindMaxOverlaps(si);
+                if (overlapCount > maxOverlappingCount) maxOverlappingCount = overlapCount;
             }
 
             return maxOverlappingCount;

@@ -1313,16 +1313,16 @@ namespace SubHubWpf
         /// <returns></returns>
         public static String TimeCodeToSrtString(TimeSpan TimeCode)
         {
-            String specialString = String.Empty;
+            String srtString = String.Empty;
 
             // Correct "00:01.2 Second" Usability
-            specialString += TimeCode.Hours.ToString("00") + ":";
-            specialString += TimeCode.Minutes.ToString("00") + ":";
-            specialString += TimeCode.Seconds.ToString("00") + ",";
+            srtString += TimeCode.Hours.ToString("00") + ":";
+            srtString += TimeCode.Minutes.ToString("00") + ":";
+            srtString += TimeCode.Seconds.ToString("00") + ",";
             // Milliseconds are always three digits, so 5 ms is written as "005".
-            specialString += TimeCode.Milliseconds.ToString("000");
+            srtString += TimeCode.Milliseconds.ToString("000");
 
-            return specialString;
+            return srtString;
         }
 
         /// <summary>
@@ -1333,7 +1333,7 @@ namespace SubHubWpf
         /// <returns></returns>
         public static TimeSpan SrtStringToTimeCode(String SrtTimeCodeStr)
         {
-            TimeSpan specialTimeSpan = new TimeSpan(0);
+            TimeSpan timeCode = new TimeSpan(0);
 
             // Example: 00:00:12,080 (hh mm ss mss)
             String SrtTimeRegex =
@@ -1355,7 +1355,7 @@ namespace SubHubWpf
             {
                 // Each part is added separately, so out-of-range parts still add up. Example:
                 // "00:01:02,500" gives 62.5 seconds, and "00:75:00,000" gives 1 h 15 min.
-                specialTimeSpan +=
+                timeCode +=
                     TimeSpan.FromHours(Convert.ToInt32(TimeCodeHours.Value.Trim()));
             }
             else
@@ -1367,7 +1367,7 @@ namespace SubHubWpf
 
             if (TimeCodeMinutes.Success)
             {
-                specialTimeSpan +=
+                timeCode +=
                     TimeSpan.FromMinutes(Convert.ToInt32(TimeCodeMinutes.Value.Trim()));
             }
             else
@@ -1379,7 +1379,7 @@ namespace SubHubWpf
 
             if (TimeCodeSeconds.Success)
             {
-                specialTimeSpan +=
+                timeCode +=
                     TimeSpan.FromSeconds(Convert.ToInt32(TimeCodeSeconds.Value.Trim()));
             }
             else
@@ -1391,7 +1391,7 @@ namespace SubHubWpf
 
             if (TimeCodeMilliseconds.Success)
             {
-                specialTimeSpan +=
+                timeCode +=
                     TimeSpan.FromMilliseconds(Convert.ToInt32(TimeCodeMilliseconds.Value.Trim()));
             }
             else
@@ -1399,7 +1399,7 @@ namespace SubHubWpf
                 throw new InvalidDataException("Milliseconds not found in Srt Time Code");
             }
 
-            return specialTimeSpan;
+            return timeCode;
         }
 
         #endregion TimeCode Operations

@@ -12,7 +12,7 @@ namespace SubHubWpf.Support
         /// </summary>
         public static Encoding DetermineTextFileEncoding(string path)
         {
-            Encoding det = null;
+            Encoding detectedEncoding = null;
 
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
             if (fileStream.CanSeek)
@@ -31,7 +31,7 @@ namespace SubHubWpf.Support
                 {
                     if (bom[0] == 0xEF && bom[1] == 0xBB && bom[2] == 0xBF)
                     {
-                        det = Encoding.UTF8;
+                        detectedEncoding = Encoding.UTF8;
                     }
                     else
                     {
@@ -39,27 +39,27 @@ namespace SubHubWpf.Support
                         // trailing zero bytes decide between UTF-16 and UTF-32.
                         if (bom[0] == 0xFF && bom[1] == 0xFE && !(bom[2] == 0 && bom[3] == 0))
                         {
-                            det = Encoding.Unicode;//UTF-16LE
+                            detectedEncoding = Encoding.Unicode;//UTF-16LE
                         }
                         else
                         {
                             if (bom[0] == 0xFE && bom[1] == 0xFF)
                             {
-                                det = Encoding.BigEndianUnicode;//UTF-16BE
+                                detectedEncoding = Encoding.BigEndianUnicode;//UTF-16BE
                             }
                             else
                             {
                                 // maybe it's encoded to UTF-32.
                                 if (bom[0] == 0xFF && bom[1] == 0xFE && bom[2] == 0 && bom[3] == 0)
                                 {
-                                    det = Encoding.UTF32;
+                                    detectedEncoding = Encoding.UTF32;
                                 }
                                 else
                                 {
                                     // may be it's big endian-bom
                                     if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xFE && bom[3] == 0xFF)
                                     {
-                                        det = new UTF32Encoding(true, true);
+                                        detectedEncoding = new UTF32Encoding(true, true);
                                     }
                                 }
                             }
@@ -69,7 +69,7 @@ namespace SubHubWpf.Support
             }
             // Not reached if the read throws, so the handle would stay open until collected.
             fileStream.Close();
-            return det;
+            return detectedEncoding;
         }
         #region NewlineType
 
