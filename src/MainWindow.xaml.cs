@@ -1977,8 +1977,7 @@ namespace SubHubWpf
                 List<List<Subtitle>> distribute = new List<List<Subtitle>>();
                 for (int i = 1; i <= nFuckingCoresBitch; i++)
                 {
-                    List<Subtitle> z = new List<Subtitle>();
-                    distribute.Add(z);
+                    distribute.Add(new List<Subtitle>());
                 }
 
                 int index = 0;
@@ -2117,7 +2116,6 @@ namespace SubHubWpf
 
         private void BackgroundQuery_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
-            BackgrounderProgressState progressReporter = (BackgrounderProgressState)e.UserState;
         }
 
         private void BackgroundQuery_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
@@ -2344,8 +2342,7 @@ namespace SubHubWpf
 			Subtitle theSrtFile = this.SrtFileViewer.SelectedItem as Subtitle;
 			if (theSrtFile != null)
 			{
-                List<SubtitleItem> foo = MasterList.FilterSubtitleItemList(theSrtFile);
-                foreach (SubtitleItem s in foo)
+                foreach (SubtitleItem s in MasterList.FilterSubtitleItemList(theSrtFile))
                 {
                     MasterList.ItemMatches.Add(s);
                 }
@@ -2892,7 +2889,7 @@ namespace SubHubWpf
             {
                 try
                 {
-                    bool retestTest = System.Text.RegularExpressions.Regex.IsMatch(@"Blah blah", MasterList.FilterFileName);
+                    System.Text.RegularExpressions.Regex.IsMatch(@"Blah blah", MasterList.FilterFileName);
                 }
                 catch (Exception ex)
                 {
@@ -2904,7 +2901,7 @@ namespace SubHubWpf
             {
                 try
                 {
-                    bool retestTest = System.Text.RegularExpressions.Regex.IsMatch(@"Blah blah", MasterList.FilterItemText);
+                    System.Text.RegularExpressions.Regex.IsMatch(@"Blah blah", MasterList.FilterItemText);
                 }
                 catch (Exception ex)
                 {

@@ -337,12 +337,11 @@ namespace SubHubWpf
                     // Test to see if EditRegexQueryString will even compile to a Regex
                     try
                     {
-                         string teststring = "Blah blah";
                          // The Regex constructor throws on an invalid pattern, and the catch below
                          // turns that into false. The edited options are not applied in this test.
                          Regex checkregex = new Regex(this.EditRegexQueryString);
 
-                         checkregex.IsMatch(teststring);
+                         checkregex.IsMatch("Blah blah");
                     }
                     catch
                     {

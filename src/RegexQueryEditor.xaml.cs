@@ -18,7 +18,7 @@ namespace SubHubWpf
             // Runs before DataContext is set, so bindings first read the query after this call.
             regexQuery.LoadEditFields();
             this.EditRegexQueryDockPanel.DataContext = regexQuery;
-            CategoryComboBox.ItemsSource = (System.Collections.IEnumerable)categoryList;
+            CategoryComboBox.ItemsSource = categoryList;
 
             List<RegexQueryScope> regexQueryScopes = new List<RegexQueryScope>();
             // Order here is the drop-down order.

@@ -904,7 +904,6 @@ namespace SubHubWpf
             }
 
             StringBuilder theHtmlDoc = new StringBuilder(); 
-            string theHtmlDocString = "";
             string tempString = "";
             theHtmlDoc.Append("<html>" + Environment.NewLine);
             theHtmlDoc.Append("<head>" + Environment.NewLine);
@@ -954,8 +953,7 @@ namespace SubHubWpf
             theHtmlDoc.Append("</body>" + Environment.NewLine);
             theHtmlDoc.Append("</html>" + Environment.NewLine);
 
-            theHtmlDocString = theHtmlDoc.ToString();
-            System.IO.File.WriteAllText(pathName, theHtmlDocString, Encoding.UTF8);
+            System.IO.File.WriteAllText(pathName, theHtmlDoc.ToString(), Encoding.UTF8);
         }
 
         /// <summary>
@@ -1034,8 +1032,6 @@ namespace SubHubWpf
             int overlapCount;
             foreach (SubtitleItem si in SubtitleItems)
             {
-                overlapCount = 0;
-
                 overlapCount = FindMaxOverlaps(si);
                 if (overlapCount > maxOverlappingCount) maxOverlappingCount = overlapCount;
             }
