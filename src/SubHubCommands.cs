@@ -22,8 +22,8 @@ namespace SubHubWpf
         /// without a separate InputBinding. The third argument is only the text shown beside menu
         /// items.
         /// </summary>
-        private static RoutedUICommand _OpenAllInDirectory = new RoutedUICommand("OpenAllInDirectory", "OpenAllInDirectory", typeof(SubHubCommands), new InputGestureCollection() { new KeyGesture(Key.O, ModifierKeys.Control | ModifierKeys.Shift, "Ctrl+Shift+O") });
-        public static RoutedUICommand OpenAllInDir { get { return _OpenAllInDirectory; } }
+        private static RoutedUICommand _OpenAllInDir = new RoutedUICommand("OpenAllInDirectory", "OpenAllInDirectory", typeof(SubHubCommands), new InputGestureCollection() { new KeyGesture(Key.O, ModifierKeys.Control | ModifierKeys.Shift, "Ctrl+Shift+O") });
+        public static RoutedUICommand OpenAllInDir { get { return _OpenAllInDir; } }
 
         private static RoutedUICommand _CloseDir = new RoutedUICommand("CloseDir", "CloseDir", typeof(SubHubCommands));
         public static RoutedUICommand CloseDir { get { return _CloseDir; } }
